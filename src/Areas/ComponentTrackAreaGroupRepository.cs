@@ -4,7 +4,7 @@
  * detail loads and plain loads yield the same rows.
  */
 using System.Linq.Expressions;
-using Zalvotia.Ics.PrefabricationYard.Codes;
+using Zalvotia.Ics.ComponentTrack.EntityFrameworkCore;
 using Zalvotia.Ics.PrefabricationYard.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Domain.Repositories;

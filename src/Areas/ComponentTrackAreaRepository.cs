@@ -4,7 +4,7 @@
  * GroupId equals the given group. It returns null when the group has no areas.
  */
 using System.Linq.Expressions;
-using Zalvotia.Ics.PrefabricationYard.Codes;
+using Zalvotia.Ics.ComponentTrack.EntityFrameworkCore;
 using Zalvotia.Ics.PrefabricationYard.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Domain.Repositories;

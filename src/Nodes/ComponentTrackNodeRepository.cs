@@ -4,7 +4,7 @@
  * null if there is none.
  */
 using System.Linq.Expressions;
-using Zalvotia.Ics.PrefabricationYard.Codes;
+using Zalvotia.Ics.ComponentTrack.EntityFrameworkCore;
 using Zalvotia.Ics.PrefabricationYard.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Domain.Repositories;

@@ -3,7 +3,7 @@
  * operations and routes detail loads through IncludeDetails, which returns the query as given.
  */
 using System.Linq.Expressions;
-using Zalvotia.Ics.PrefabricationYard.Codes;
+using Zalvotia.Ics.ComponentTrack.EntityFrameworkCore;
 using Zalvotia.Ics.PrefabricationYard.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Domain.Repositories;

@@ -4,7 +4,7 @@
  * base offers querying, insert, update and delete by predicate, but no lookup by id.
  */
 using System.Linq.Expressions;
-using Zalvotia.Ics.PrefabricationYard.Codes;
+using Zalvotia.Ics.ComponentTrack.EntityFrameworkCore;
 using Zalvotia.Ics.PrefabricationYard.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Domain.Repositories;
