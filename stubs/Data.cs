@@ -7,7 +7,6 @@ using Volo.Abp.DependencyInjection;
 
 namespace Volo.Abp.Data;
 
-[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
 public class ConnectionStringNameAttribute : Attribute
 {
     public string Name { get; }
@@ -25,10 +24,7 @@ public interface IDataFilter
     bool IsEnabled<TFilter>() where TFilter : class;
 }
 
-/// <summary>
-/// Each filter is enabled unless the current async flow has disabled it; disposing the handle that
-/// Disable returns puts back the state it found.
-/// </summary>
+// Each filter is enabled unless the current async flow has disabled it.
 public class DataFilter : IDataFilter, ISingletonDependency
 {
     private readonly ConcurrentDictionary<Type, AsyncLocal<bool>> _disabled = new();

@@ -13,9 +13,7 @@ public interface IEntity<out TKey> : IEntity
     TKey Id { get; }
 }
 
-/// <summary>
-/// An entity whose key the model configures, such as a code.
-/// </summary>
+// An entity whose key the model configures, such as a code.
 public abstract class Entity : IEntity
 {
 }

@@ -11,7 +11,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Volo.Abp.Data;
 using Volo.Abp.DependencyInjection;
-using Volo.Abp.EventBus;
 using Volo.Abp.Modularity;
 using Volo.Abp.MultiTenancy;
 
@@ -19,16 +18,6 @@ namespace Volo.Abp.EntityFrameworkCore;
 
 public class AbpEntityFrameworkCoreModule : AbpModule
 {
-    public override void PreConfigureServices(ServiceConfigurationContext context)
-    {
-        // In place of ABP's event bus module: a class that handles local events is also exposed
-        // under each ILocalEventHandler<> that it implements, where inserts look for it.
-        context.Services.OnExposing(exposing => exposing.ExposedTypes.AddRange(exposing.ImplementationType
-            .GetInterfaces()
-            .Where(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ILocalEventHandler<>))
-            .Select(i => new ServiceIdentifier(i))));
-    }
-
     public override void ConfigureServices(ServiceConfigurationContext context)
     {
         context.Services.AddTransient(typeof(IDbContextProvider<>), typeof(DbContextProvider<>));
@@ -42,10 +31,7 @@ public interface IEfCoreDbContext
     Task<int> SaveChangesAsync(CancellationToken cancellationToken = default);
 }
 
-/// <summary>
-/// While the IMultiTenant data filter is enabled, queries of IMultiTenant entities see only the
-/// rows of the current tenant.
-/// </summary>
+// While the IMultiTenant data filter is enabled, IMultiTenant entities are seen by their tenant alone.
 public abstract class AbpDbContext<TDbContext> : DbContext, IEfCoreDbContext
     where TDbContext : DbContext
 {
@@ -89,9 +75,7 @@ public interface IDbContextProvider<TDbContext> : IServiceProviderAccessor
     Task<TDbContext> GetDbContextAsync();
 }
 
-/// <summary>
-/// Hands out the context of the current scope; there is no unit of work in this stand-in.
-/// </summary>
+// Hands out the context of the current scope; there is no unit of work in this stand-in.
 public class DbContextProvider<TDbContext> : IDbContextProvider<TDbContext>
     where TDbContext : IEfCoreDbContext
 {
@@ -120,15 +104,9 @@ public class AbpDbContextOptions
 
 public class AbpDbContextConfigurationContext
 {
-    public string ConnectionString { get; }
+    public string ConnectionString { get; init; }
 
-    public DbContextOptionsBuilder DbContextOptions { get; }
-
-    public AbpDbContextConfigurationContext(string connectionString, DbContextOptionsBuilder dbContextOptions)
-    {
-        ConnectionString = connectionString;
-        DbContextOptions = dbContextOptions;
-    }
+    public DbContextOptionsBuilder DbContextOptions { get; init; }
 }
 
 public class AbpDbContextRegistrationOptions
@@ -140,9 +118,7 @@ public class AbpDbContextRegistrationOptions
         _services = services;
     }
 
-    /// <summary>
-    /// The entity's IRepository types and the repository's own interfaces resolve to TRepository.
-    /// </summary>
+    // The entity's IRepository types and the repository's own interfaces resolve to TRepository.
     public void AddRepository<TEntity, TRepository>()
         where TRepository : class
     {
@@ -169,7 +145,7 @@ public static class AbpEfCoreServiceCollectionExtensions
             var name = typeof(TDbContext).GetCustomAttribute<ConnectionStringNameAttribute>()?.Name ?? "Default";
             var connectionString = configuration.GetConnectionString(name) ?? configuration.GetConnectionString("Default");
             serviceProvider.GetRequiredService<IOptions<AbpDbContextOptions>>().Value.Configurer?
-                .Invoke(new AbpDbContextConfigurationContext(connectionString, builder));
+                .Invoke(new AbpDbContextConfigurationContext { ConnectionString = connectionString, DbContextOptions = builder });
         });
 
         // The context's own interfaces, such as IComponentTrackDbContext, resolve to it.

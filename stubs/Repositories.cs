@@ -22,16 +22,12 @@ public interface IRepository<TEntity> where TEntity : class, IEntity
 
     Task<IQueryable<TEntity>> WithDetailsAsync();
 
-    /// <summary>
-    /// Returns the one entity that matches, or null; throws when several match.
-    /// </summary>
+    // Null when none matches; throws when several match.
     Task<TEntity> FindAsync(Expression<Func<TEntity, bool>> predicate, bool includeDetails = true);
 
     Task<List<TEntity>> GetListAsync(bool includeDetails = false);
 
-    /// <summary>
-    /// Raises EntityCreatingEventData to the local handlers, then writes the entity.
-    /// </summary>
+    // Raises EntityCreatingEventData to the local handlers, then writes the entity.
     Task<TEntity> InsertAsync(TEntity entity);
 
     Task<TEntity> UpdateAsync(TEntity entity);

@@ -10,6 +10,11 @@ namespace Zalvotia.Ics.ComponentTrack.Rfids;
 public class ComponentTrackRfidCurrent : Entity
 {
     public virtual string Code { get; set; }
+
+    /// <summary>
+    /// The area where the tag was last read; it changes as the tag moves.
+    /// </summary>
+    public virtual Guid? AreaId { get; set; }
 }
 
 public interface IComponentTrackRfidCurrentRepository : IRepository<ComponentTrackRfidCurrent>
