@@ -1,6 +1,6 @@
 /*
- * One test a job of ../shared/JOBS.md, then the rules they rest on. Each test starts the example's
- * host over its own in-memory SQLite database, kept by one open connection.
+ * One test for each thing the module offers, then the rules they rest on. Each test starts the
+ * example's host over its own in-memory SQLite database, kept by one open connection.
  */
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
