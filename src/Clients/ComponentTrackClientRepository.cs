@@ -49,7 +49,7 @@ public class ComponentTrackClientRepository :
                 // share the number. The fallback below then returns the first of them.
                 return await FindAsync(x => x.DeviceNo == deviceNo);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                return await (await GetQueryableAsync())
                     .Where(x => x.DeviceNo == deviceNo).FirstOrDefaultAsync();
